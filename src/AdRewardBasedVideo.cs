@@ -27,8 +27,10 @@ public class AdRewardBasedVideo : MonoBehaviour
     void Start()
     {
         RequestRewardBasedVideo();
-        rewardAd.OnAdRewarded += HandleOnAdClosed;
-        rewardAd.OnAdRewarded += HandleCallback;
+        if (rewardAd != null) {
+            rewardAd.OnAdClosed += HandleOnAdClosed;
+            rewardAd.OnAdRewarded += HandleCallback;
+        }
     }
 
     public string GetUnitId()

@@ -146,7 +146,7 @@ public class GameController : MonoBehaviour
                 }
             }
 
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 BackToMainScene();
             }
@@ -389,6 +389,7 @@ public class GameController : MonoBehaviour
             {
                 showAnswerFlag = true;
                 pauseStartTime = DateTime.Now;
+                previousErrorTime = DateTime.Now;
 				for (int i = 0; i < length; i++)
                 {
 					lstAnswer[i].GetComponentInChildren<Text>().text

@@ -16,7 +16,7 @@ public class HelpController : MonoBehaviour
     {
         try
         {
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 BackToMainScene();
             }

@@ -36,7 +36,7 @@ public class MainController : MonoBehaviour
     {
         try
         {
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 // Escape on this screen ends the whole process.
                 Process.GetCurrentProcess().Kill();

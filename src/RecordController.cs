@@ -43,9 +43,7 @@ public class RecordController : MonoBehaviour
     {
         try
         {
-            // Input.GetKey is true on every frame the key is held, so the scene load can be asked
-            // for more than once.
-            if(Input.GetKey (KeyCode.Escape))    // 안드로이드용 뒤로가기 버튼 처리
+            if(Input.GetKeyDown (KeyCode.Escape))    // 안드로이드용 뒤로가기 버튼 처리
             {
                     BackToMainScene();            // 이전화면으로
             }

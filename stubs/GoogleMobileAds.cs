@@ -1,5 +1,5 @@
 // Stand-in for Google Mobile Ads (namespace GoogleMobileAds.Api): no ad network here. LoadAd loads a
-// blank ad; Show prints that it showed it, unloads it and raises the ad's event.
+// blank ad; Show prints that it showed it, unloads it and raises the ad's events.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -26,7 +26,11 @@ namespace GoogleMobileAds.Api
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
         private string loadedUnitId;
 
+        /// <summary>Set by a test: the viewer closes the video before the reward.</summary>
+        public bool closedBeforeReward;
+
         public event EventHandler<EventArgs> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
@@ -42,7 +46,11 @@ namespace GoogleMobileAds.Api
         {
             Console.WriteLine("(AdMob showed a blank rewarded video of " + loadedUnitId + ")");
             loadedUnitId = null;
-            OnAdRewarded?.Invoke(this, EventArgs.Empty);
+            if (!closedBeforeReward)
+            {
+                OnAdRewarded?.Invoke(this, EventArgs.Empty);
+            }
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 

@@ -219,6 +219,7 @@ namespace UnityEngine
                     behaviour.Call("Update");
                 }
             }
+            Input.keysLastFrame = new HashSet<KeyCode>(Input.heldKeys);
             return SceneManager.LoadPendingScene();
         }
 
@@ -303,12 +304,19 @@ namespace UnityEngine
     public static class Input
     {
         public static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> keysLastFrame = new HashSet<KeyCode>();
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
 
         public static bool GetKey(KeyCode key)
         {
             return heldKeys.Contains(key);
+        }
+
+        /// <summary>True only on the frame that the key goes down.</summary>
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return heldKeys.Contains(key) && !keysLastFrame.Contains(key);
         }
     }
 

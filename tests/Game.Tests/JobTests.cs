@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -326,6 +327,19 @@ public class JobTests
         rewarded.ShowRewardBasedVideo();
         Assert.True(called);
         Assert.True(rewarded.IsReady());
+
+        called = false;
+        RewardBasedVideoAd.Instance.closedBeforeReward = true;
+        try
+        {
+            rewarded.ShowRewardBasedVideo();
+            Assert.False(called);
+            Assert.True(rewarded.IsReady());
+        }
+        finally
+        {
+            RewardBasedVideoAd.Instance.closedBeforeReward = false;
+        }
     }
 
     [Fact]
