@@ -397,7 +397,7 @@ public class PuzzleController
         for(int i = 0; i < questionNumberList.Count; ++i)
         {
             var a = answerList.Where(p => getResult(p.Select(q => question[q.x, q.y]).ToArray(), length) == questionNumberList[i]).ToArray();
-            bool f5 = true;
+            bool noLeadingZero = true;
             foreach (var b in a)
             {
                 for(int j = 0; j < length; j++)
@@ -406,12 +406,12 @@ public class PuzzleController
                     {
                         if(j == 0 || "0+-".Contains(question[b[j - 1].x, b[j - 1].y]) == true)
                         {
-                            f5 = false;
+                            noLeadingZero = false;
                         }
                     }
                 }
             }
-            if (f5 == false)
+            if (noLeadingZero == false)
             {
                 questionNumberList.RemoveAt(i);
                 i--;
