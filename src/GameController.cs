@@ -95,15 +95,15 @@ public class GameController : MonoBehaviour
                     break;
             }
 
-            int xx = 1000;
+            int gridWidth = 1000;
             // On screens taller than 16:9 the grid width follows the aspect ratio, using integer
             // division. Example: 1080x2340 gives 1920*1080/2340 - 80 = 806, so 4 columns of 201
             // units.
             if ((float)Screen.height / (float)Screen.width > 16.0f / 9.0f)
             {
-                xx = 1920 * Screen.width / Screen.height - 80;
+                gridWidth = 1920 * Screen.width / Screen.height - 80;
             }
-            PuzzleField.GetComponent<GridLayoutGroup>().cellSize = new Vector2(xx / size, 900 / size);
+            PuzzleField.GetComponent<GridLayoutGroup>().cellSize = new Vector2(gridWidth / size, 900 / size);
             PuzzleField.GetComponent<GridLayoutGroup>().constraintCount = size;
 
             // Must be set before CreateLayout and NewPuzzle, which both loop over PuzzleCount.
