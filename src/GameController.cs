@@ -393,7 +393,7 @@ public class GameController : MonoBehaviour
 				for (int i = 0; i < length; i++)
                 {
 					lstAnswer[i].GetComponentInChildren<Text>().text
-					    = puzzleControlor.question[puzzleControlor.answer[i].x, puzzleControlor.answer[i].y].ToString();
+					    = puzzleControlor.question[puzzleControlor.answer[i].x, puzzleControlor.answer[i].y];
                     lstPuzzle[puzzleControlor.answer[i].index].GetComponentInChildren<Image>().sprite = green_panel;
                 }
                 SkipButton.GetComponent<Image>().color = Color.yellow;

@@ -114,10 +114,8 @@ public class RecordController : MonoBehaviour
             TextPanel.SetActive(false);
             ButtonPanel.SetActive(false);
 
-            string text = string.Empty;
-            text = "Dad";
             BestTimeText.SetActive(false);
-            easyTimeText.GetComponent<Text>().text = text;
+            easyTimeText.GetComponent<Text>().text = "Dad";
             normalTimeText.GetComponent<Text>().text = "I";
             hardTimeText.GetComponent<Text>().text = "♥";
             veryhardTimeText.GetComponent<Text>().text = "You";
