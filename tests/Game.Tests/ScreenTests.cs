@@ -12,14 +12,14 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Each job driven as the example drives it: its scenes, the main menu loaded, then the user's
+/// The game played as the example plays it: its scenes, the main menu loaded, then the user's
 /// actions, a frame after each.
 /// </summary>
-public class JobTests
+public class ScreenTests
 {
     private readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public ScreenTests()
     {
         MainController.firstAds = true;
         MainController.cheat = false;
