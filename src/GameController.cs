@@ -99,7 +99,7 @@ public class GameController : MonoBehaviour
             // On screens taller than 16:9 the grid width follows the aspect ratio, using integer
             // division. Example: 1080x2340 gives 1920*1080/2340 - 80 = 806, so 4 columns of 201
             // units.
-            if ((float)Screen.height / (float)Screen.width > 16.0f / 9.0f)
+            if ((float)Screen.height / Screen.width > 16.0f / 9.0f)
             {
                 gridWidth = 1920 * Screen.width / Screen.height - 80;
             }
